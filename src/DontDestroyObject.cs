@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class DontDestroyObject : MonoBehaviour {
+	void Awake () {
+		DontDestroyOnLoad (gameObject);
+    }
+}
