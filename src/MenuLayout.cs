@@ -46,7 +46,7 @@ public class MenuLayout : MonoBehaviour {
 			button.buyNameLabel.text = _pack.title;
 			button.buyGridLabel.text = _pack.description;
 			button.buyNumLevelsLabel.text = _pack.numLevels.ToString();
-			int balance = Store.GetAmountForItem(_pack.buyCode);
+			int balance = StoreInventory.GetItemBalance(_pack.buyCode);
 			button.keyIcon.enabled = ((balance <= 1));
 			button.playNameLabel.text = _pack.title;
 			button.playDetailsLabel.text = _pack.getNumLevelsCompleted() + " / " + _pack.numLevels;
