@@ -131,6 +131,7 @@ public static class Commands {
 		if (text && text.text.Length > 0) line += " \"" + clean(text.text) + "\"";
 		Button b = t.GetComponent<Button>();
 		if (b) line += b.enabled ? " [button]" : " [disabled]";
+		else if (line == path && t.GetComponent<Image>()) line += " [image]";
 		if (line != path) lines.Add(line);
 		foreach (Transform child in t) list(child, path + "/" + child.name, lines);
 	}

@@ -148,7 +148,16 @@ namespace DG.Tweening
 		}
 		static T add<T>(T t) where T : Tween { tweens.Add(t); return t; }
 
-		internal static void update(float dt) { foreach (Tween t in tweens.ToArray()) if (!t.killed) t.update(dt); }
+		// safe mode: a tween whose callback fails (its objects destroyed) is killed and the error logged
+		internal static void update(float dt)
+		{
+			foreach (Tween t in tweens.ToArray())
+			{
+				if (t.killed) continue;
+				try { t.update(dt); }
+				catch (Exception e) { Debug.Log("DOTween safe mode: tween killed after " + e.GetType().Name); t.Kill(); }
+			}
+		}
 
 		internal static float evaluate(Ease ease, float t)
 		{
