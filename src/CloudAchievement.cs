@@ -35,6 +35,7 @@ public class CloudAchievement : MonoBehaviour {
 	                        {
 	                            gameServicesOff.SetActive(false);
 	                            GM.print("Got descriptions finished");
+	                            achievementHandler.sendAllAchievements();
 	                        }
 	                    });
 	            }
