@@ -58,7 +58,7 @@ public static class Scenes {
 		// the paged menu: MenuLayout adds the pack pages before the four fixed pages
 		GameObject scroller = screen(node("Scroller", mh.mainMenu.transform));
 		PagedScroll ps = scroller.AddComponent<PagedScroll>();
-		ps.content = (RectTransform)node("Content", scroller.transform).transform;
+		ps.content = (RectTransform)screen(node("Content", scroller.transform)).transform;
 		ml.scrollerPanel = scroller;
 		ml.packsPerPage = 4;
 		ml.contentPanel = Host.prefab(page("Page", null));
@@ -92,8 +92,7 @@ public static class Scenes {
 		text("Done", sl.banner.transform);
 		GameObject levels = screen(node("Levels", sub));
 		PagedScroll lps = levels.AddComponent<PagedScroll>();
-		lps.content = (RectTransform)node("Content", levels.transform).transform;
-		lps.content.sizeDelta = new Vector2(1024, 600);
+		lps.content = (RectTransform)screen(node("Content", levels.transform)).transform;
 		sl.scrollParent = levels;
 		GameObject panel = page("Panel", null);
 		GridLayoutGroup grid = panel.AddComponent<GridLayoutGroup>();

@@ -70,6 +70,5 @@ public class Hints : MonoBehaviour {
 		handler.setAllTileColours();
 		handler.setAllLinks();
 		handler.setCompleteness();
-		refreshNumHints();
 	}
 }

@@ -19,7 +19,7 @@ namespace DG.Tweening
 		internal float delay, duration;
 		internal int loops = 1, completedLoops;
 		internal float position, waited;
-		internal bool killed, nested;
+		internal bool killed;
 		internal Ease ease = Ease.OutQuad;
 		internal TweenCallback onUpdate, onComplete;
 
@@ -27,9 +27,8 @@ namespace DG.Tweening
 		internal virtual void rewind() { }
 
 		public void Play() { }
-		public void Kill(bool complete = false)
+		public void Kill()
 		{
-			if (complete) Complete(true);
 			killed = true;
 			DOTween.tweens.Remove(this);
 		}
@@ -88,7 +87,6 @@ namespace DG.Tweening
 		public Sequence Append(Tween t)
 		{
 			DOTween.tweens.Remove(t);
-			t.nested = true;
 			items.Add(new Item { at = duration, tween = t });
 			duration += t.delay + t.duration;
 			return this;

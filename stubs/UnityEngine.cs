@@ -186,9 +186,8 @@ namespace UnityEngine
 
 		public void SetParent(Transform newParent, bool worldPositionStays = true)
 		{
+			if (!newParent && parentT) go.ownScene = parentT.go.scene;
 			if (parentT) parentT.children.Remove(this);
-			else if (newParent) go.ownScene = null;
-			if (!newParent) go.ownScene = parentT ? parentT.go.scene : go.ownScene;
 			parentT = newParent;
 			if (newParent) newParent.children.Add(this);
 			Host.sync(go);
@@ -199,7 +198,6 @@ namespace UnityEngine
 			parentT.children.Remove(this);
 			parentT.children.Insert(Math.Min(index, parentT.children.Count), this);
 		}
-		public int GetSiblingIndex() { return parentT ? parentT.children.IndexOf(this) : 0; }
 		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 	}
@@ -276,7 +274,6 @@ namespace UnityEngine
 				if (c is Transform t && !t.parentT && !c.destroyed && t.go.scene != null) list.Add(t.go);
 			return list;
 		}
-		public static string sceneOf(GameObject go) { return go.scene; }
 
 		// turns a built object into a prefab: outside the scene, no lifecycle, not found
 		public static GameObject prefab(GameObject go) { go.transform.SetParent(null); go.ownScene = null; return go; }

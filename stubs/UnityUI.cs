@@ -35,15 +35,9 @@ namespace UnityEngine.UI
 
 	public struct ColorBlock
 	{
-		public Color normalColor, highlightedColor, pressedColor, disabledColor;
-		public static ColorBlock defaultColorBlock
-		{
-			get { return new ColorBlock { normalColor = Color.white, highlightedColor = Color.white, pressedColor = new Color(0.78f, 0.78f, 0.78f), disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f) }; }
-		}
-		public static bool operator ==(ColorBlock a, ColorBlock b)
-		{
-			return a.normalColor == b.normalColor && a.highlightedColor == b.highlightedColor && a.pressedColor == b.pressedColor && a.disabledColor == b.disabledColor;
-		}
+		public Color normalColor, highlightedColor;
+		public static ColorBlock defaultColorBlock { get { return new ColorBlock { normalColor = Color.white, highlightedColor = Color.white }; } }
+		public static bool operator ==(ColorBlock a, ColorBlock b) { return a.normalColor == b.normalColor && a.highlightedColor == b.highlightedColor; }
 		public static bool operator !=(ColorBlock a, ColorBlock b) { return !(a == b); }
 		public override bool Equals(object o) { return o is ColorBlock c && this == c; }
 		public override int GetHashCode() { return normalColor.GetHashCode(); }
