@@ -85,7 +85,7 @@ public class MenuJobs : Game {
 	public void Job06_CompletedPackEarnsKey () {
 		completeAllLevels(1);
 		reloadMain();
-		Assert.StartsWith("Well done! You've gained a key", dialog.Replace("<b>", "").Replace("</b>", "").Replace("\n", " ").Replace("  ", " "));
+		Assert.EndsWith("You've gained a key for solving every level!", dialog);
 		Assert.Equal(2, balance("Pack Keys"));
 		Assert.Equal(1, PlayerPrefs.GetInt("Achievement Knotter"));
 		Assert.True(find("Bowline/Completed"));
