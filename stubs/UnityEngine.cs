@@ -41,8 +41,8 @@ namespace UnityEngine
 
 	public sealed class GameObject : Object
 	{
-		[NonSerialized] internal string ownScene;	// roots only: children are in their root's scene
-		[NonSerialized] internal List<Component> components = new List<Component>();
+		internal string ownScene;	// roots only: children are in their root's scene
+		internal List<Component> components = new List<Component>();
 		internal bool active = true;
 		public int layer;
 
@@ -321,7 +321,7 @@ namespace UnityEngine
 		}
 
 		internal static void loadLater(string scene, bool additive) { loads.Add(new KeyValuePair<string, bool>(scene, additive)); }
-		public static void loadNow(string scene, bool additive = false)
+		static void loadNow(string scene, bool additive)
 		{
 			if (!additive)
 				foreach (GameObject root in roots())
