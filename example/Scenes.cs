@@ -111,10 +111,10 @@ public static class Scenes {
 			for (int s = 0; s < 3; s++) node("Spot " + s, spots.transform);
 			eeh.hotSpotLocations[i] = Host.prefab(spots);
 		}
-		GameObject egg = node("Easter Egg", null);
+		Button eggButton = button("Easter Egg", null);
+		GameObject egg = eggButton.gameObject;
 		EasterEggButtonContents ebc = egg.AddComponent<EasterEggButtonContents>();
-		egg.AddComponent<Image>();
-		ebc.button = egg.AddComponent<Button>();
+		ebc.button = eggButton;
 		ebc.knotImage = image("Knot", egg.transform).gameObject;
 		ebc.firstTimeKnotImage = image("First Knot", egg.transform).gameObject;
 		ebc.sparkleImage = image("Sparkle", egg.transform);
@@ -203,10 +203,10 @@ public static class Scenes {
 	}
 
 	static GameObject difficultyPrefab () {
-		GameObject go = node("Difficulty", null);
+		Button b = button("Difficulty", null);
+		GameObject go = b.gameObject;
 		DifficultyButtonContents dbc = go.AddComponent<DifficultyButtonContents>();
-		go.AddComponent<Image>();
-		dbc.button = go.AddComponent<Button>();
+		dbc.button = b;
 		dbc.difficultyIcon = image("Icon", go.transform).gameObject;
 		dbc.speechBubble = image("Speech Bubble", go.transform, false).gameObject;
 		dbc.difficultyTxt = text("Difficulty", dbc.speechBubble.transform);
@@ -222,10 +222,10 @@ public static class Scenes {
 	}
 
 	static GameObject levelTilePrefab () {
-		GameObject go = node("Level Tile", null);
+		Button b = button("Level Tile", null);
+		GameObject go = b.gameObject;
 		SubmenuTileContents tc = go.AddComponent<SubmenuTileContents>();
-		go.AddComponent<Image>();
-		tc.thisTile = go.AddComponent<Button>();
+		tc.thisTile = b;
 		tc.textLabel = text("Number", go.transform);
 		tc.finishedIcon = image("Finished", go.transform, false).gameObject;
 		tc.normalImage = image("Normal", go.transform);
