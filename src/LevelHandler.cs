@@ -488,7 +488,7 @@ public class LevelHandler : MonoBehaviour
 
 		foreach (TileContents tile in tiles)
 		{
-
+			if (tile.thisTile == null) continue;
 			Vector2 originPt = (Vector2)tile.thisTile.transform.position - tileSize / 2f;
 
 

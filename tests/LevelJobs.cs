@@ -161,7 +161,8 @@ public class LevelJobs : Game {
 
 	[Fact]
 	public void Job24_DragFindsTileUnderPointer () {
-		openLevel("Reef Knot", 0);
+		// its tile 0 lies outside the puzzle and has no button
+		openLevel("Reef Knot", 8);
 		Vector2 centre = tile(4).transform.position;
 		command("drag " + (centre.x + 30) + " " + (centre.y - 30));
 		Assert.Equal(centre.x, Gizmos.lastCube.center.x, 1);
