@@ -132,6 +132,9 @@ public static class Commands {
 		Button b = t.GetComponent<Button>();
 		if (b) line += b.enabled ? " [button]" : " [disabled]";
 		else if (line == path && t.GetComponent<Image>()) line += " [image]";
+		// a scroller's content: its x position (+ 0f: no "-0.0")
+		PagedScroll scroll = t.parent ? t.parent.GetComponent<PagedScroll>() : null;
+		if (scroll && scroll.content == t) line += string.Format(" at x {0:0.0}", scroll.content.anchoredPosition.x + 0f);
 		if (line != path) lines.Add(line);
 		foreach (Transform child in t) list(child, path + "/" + child.name, lines);
 	}

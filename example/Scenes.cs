@@ -265,7 +265,7 @@ public static class Scenes {
 		image("Icon", lh.hintAdButtonGO.transform).gameObject.AddComponent<SetPackColor>();
 		lh.maxValueBoxGO = node("Max Value", canvas);
 		lh.maxValue = text("Value", lh.maxValueBoxGO.transform);
-		lh.timerBox = node("Timer", canvas);
+		lh.timerBox = image("Timer", canvas).gameObject;
 		lh.countdownTime = text("Time", lh.timerBox.transform);
 		lh.pieSegments = node("Pie", lh.timerBox.transform);
 		lh.nextButton = button("Next", canvas, lh.nextLevel).gameObject;

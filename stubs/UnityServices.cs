@@ -1,5 +1,6 @@
 // Stand-ins for Unity Ads (UnityEngine.Advertisements) and Unity Analytics (UnityEngine.Analytics):
-// an advert is ready and watched to the end unless a test sets otherwise; events are logged.
+// an advert is ready while the network is on and watched to the end unless a test sets otherwise;
+// events are logged.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,7 +21,7 @@ namespace UnityEngine.Advertisements
 
 		static Advertisement() { Host.resetting += () => { readyForTests = true; resultForTests = ShowResult.Finished; }; }
 
-		public static bool IsReady(string placementId) { return readyForTests; }
+		public static bool IsReady(string placementId) { return readyForTests && NPBinding.NetworkConnectivity.connected; }
 		public static void Show(string placementId, ShowOptions options)
 		{
 			Debug.Log("Advert shown: " + placementId);

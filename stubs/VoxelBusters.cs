@@ -80,7 +80,7 @@ namespace VoxelBusters.NativePlugins
 		public delegate void NetworkConnectivityChanged(bool isConnected);
 		public static event NetworkConnectivityChanged NetworkConnectivityChangedEvent;
 
-		bool connected = true;
+		internal bool connected = true;
 
 		// the first report comes on a later frame
 		public void Initialise() { Host.nextFrame.Add(() => NetworkConnectivityChangedEvent?.Invoke(connected)); }

@@ -111,18 +111,22 @@ public class MenuJobs : Game {
 
 	[Fact]
 	public void Job08_MenuPagesScroll () {
-		RectTransform content = (RectTransform)find("Scroller/Content").transform;
 		tap("Store Page", 4);
-		Assert.Equal(-5 * 1024f, content.anchoredPosition.x, 1);
+		Assert.Contains("Menu/Main Menu/Scroller/Content at x -5120.0\n", Commands.show(""));
 		tap("Packs Page", 4);
-		Assert.Equal(0f, content.anchoredPosition.x, 1);
+		Assert.Contains("Menu/Main Menu/Scroller/Content at x 0.0\n", Commands.show(""));
+		// back from the 13th level, the level list is at its second panel
+		openLevel("Reef Knot", 12);
+		tap("Level/Canvas Panel/Back");
+		Assert.Contains("Menu/Sub Menu/Levels/Content at x -1024.0\n", Commands.show(""));
+		tap("Sub Menu/Back");
 		// back from a level of pack 5, the menu is at that pack's page at once
 		StoreInventory.GiveItem("com.obvavex.numberknot.pack5", 1);
 		tap("Sheet Bend/Buy");
 		tap("Panel 0/Tile 0");
 		tap("Level/Canvas Panel/Back");
 		tap("Sub Menu/Back");
-		Assert.Equal(-1024f, ((RectTransform)find("Scroller/Content").transform).anchoredPosition.x, 1);
+		Assert.Contains("Menu/Main Menu/Scroller/Content at x -1024.0\n", Commands.show(""));
 	}
 
 	[Fact]
