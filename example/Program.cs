@@ -40,6 +40,7 @@ public static class Commands {
 				break;
 			case "cloud":
 				int split = arg.LastIndexOf(' ');
+				if (split < 0) goto default;
 				NPBinding.CloudServices.changeFromAnotherDevice(arg.Substring(0, split), arg.Substring(split + 1));
 				break;
 			case "net":
@@ -78,6 +79,10 @@ public static class Commands {
 	static void drag (string arg) {
 		string[] xy = arg.Split(' ');
 		LevelHandler lh = UnityEngine.Object.FindObjectOfType<LevelHandler>();
+		if (!lh) {
+			Console.WriteLine("No level to drag over");
+			return;
+		}
 		lh.dragTile(new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)));
 		lh.SendMessage("OnDrawGizmos");
 		Rect r = Gizmos.lastCube;

@@ -74,7 +74,8 @@ public class CloudAchievement : MonoBehaviour {
                     GM.error(string.Format("Error= {0}.", _error));
                 }
             };
-        NPBinding.GameServices.ShowAchievementsUI(_viewCloseCallback);
+        if (NPBinding.GameServices.LocalUser.IsAuthenticated)
+            NPBinding.GameServices.ShowAchievementsUI(_viewCloseCallback);
     }
 
     public void cloudLogout()

@@ -12,6 +12,7 @@ public class Countdown {
     }
 
     static List<Sequence> counters = new List<Sequence>();
+    static int lastId;
 	
 
 	// Interval timers, with a number key
@@ -32,17 +33,17 @@ public class Countdown {
         seq.AppendCallback(() => { callback(Convert.ToInt32(Math.Round((double) seq.Elapsed()))); });
         seq.Play();
         counters.Add(seq);
-        seq.SetId(counters.Count);
+        seq.SetId(++lastId);
         return (int)seq.id;
     }
 
     public static void stopTimer(int id = -1)
     {
         GM.print("Stopped timers " + counters.Count);
-        if (id >= 0 && id < counters.Count)
+        if (id >= 0)
         {
             DOTween.Kill(id);
-            counters.RemoveAt(id);
+            counters.RemoveAll(c => Equals(c.id, id));
         }
         else
         {

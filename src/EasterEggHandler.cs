@@ -120,7 +120,7 @@ public class EasterEggHandler : MonoBehaviour {
 		int pageIndex;
 		
 		if(existingPageIndex == (int)EggStatus.READY_FOR_NEW) { 
-			pageIndex = Random.Range(0, pagesGO.Length - 1); //because of zero index count, only length of array
+			pageIndex = Random.Range(0, pagesGO.Length); //because of zero index count, only length of array
 		}else{
 			pageIndex = existingPageIndex;
 		}
@@ -196,7 +196,7 @@ public class EasterEggHandler : MonoBehaviour {
 		
 		//should be random if not given an index
 		if(existingIndex == (int)EggStatus.READY_FOR_NEW){
-			hotSpotIndex = Random.Range(0, hotSpots.Length - 1);
+			hotSpotIndex = Random.Range(0, hotSpots.Length);
 		}else{ //use old index if has one
 			hotSpotIndex = existingIndex;
 		}

@@ -47,7 +47,7 @@ public class MenuLayout : MonoBehaviour {
 			button.buyGridLabel.text = _pack.description;
 			button.buyNumLevelsLabel.text = _pack.numLevels.ToString();
 			int balance = StoreInventory.GetItemBalance(_pack.buyCode);
-			button.keyIcon.enabled = ((balance <= 1));
+			button.keyIcon.enabled = ((balance < 1));
 			button.playNameLabel.text = _pack.title;
 			button.playDetailsLabel.text = _pack.getNumLevelsCompleted() + " / " + _pack.numLevels;
 			button.playGridLabel.text = _pack.description;

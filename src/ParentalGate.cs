@@ -73,7 +73,7 @@ public class ParentalGate : MonoBehaviour {
 		
 		UnityEngine.Random.InitState ((int)DateTime.Now.Ticks);
 		int oldQuestion = currentQuestion;
-		currentQuestion = UnityEngine.Random.Range(0, numQuestions - 1);
+		currentQuestion = UnityEngine.Random.Range(0, numQuestions);
 		if (oldQuestion == currentQuestion) {
 			currentQuestion++;
 			if (currentQuestion > numQuestions - 1)
@@ -84,7 +84,7 @@ public class ParentalGate : MonoBehaviour {
 		question.text = questions[currentQuestion] + " = ?";
 
 		// mix up the positions of the wrong number
-		 string order = this.order [UnityEngine.Random.Range (0, this.order.Length - 1)];
+		 string order = this.order [UnityEngine.Random.Range (0, this.order.Length)];
 		 for (var q = 0; q < numAnswers; q++) {
 			int newPos = int.Parse (order.Substring (q, 1));
 			if (newPos == 0)

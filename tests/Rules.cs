@@ -100,6 +100,13 @@ public class Rules : Game {
 		Countdown.initialiseTimer(1, 3, ticks.Add);
 		Host.run(4);
 		Assert.Equal(new[] { 1, 2, 3 }, ticks);
+		// stopping one timer by its id leaves the others running
+		List<int> kept = new List<int>();
+		Countdown.initialiseTimer(1, 2, kept.Add);
+		Countdown.stopTimer(Countdown.initialiseTimer(1, 2, ticks.Add));
+		Host.run(3);
+		Assert.Equal(new[] { 1, 2, 3 }, ticks);
+		Assert.Equal(new[] { 1, 2 }, kept);
 	}
 
 	[Fact]
