@@ -155,7 +155,7 @@ public class AchievementHandler : MonoBehaviour
 	private int totalLevelsComplete() {
 		int sum = 0;
 		foreach (Pack p in GM.instance.packs) {
-			sum += (int)(p.getNumLevelsCompleted ());
+			sum += p.getNumLevelsCompleted ();
 		}
 		return sum;
 	}

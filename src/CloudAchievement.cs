@@ -126,7 +126,7 @@ public class CloudAchievement : MonoBehaviour {
             GM.print("Achievement not given as not logged in - " + id);
             return;
         }
-        var _percentCompleted = (Double)(100);
+        double _percentCompleted = 100;
         NPBinding.GameServices.ReportProgressWithGlobalID(id, _percentCompleted, (status, error) =>
         {
             if (status)

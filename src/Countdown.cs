@@ -30,7 +30,7 @@ public class Countdown {
         var seq = DOTween.Sequence();
         seq.AppendInterval(seconds);
         seq.SetLoops(loops);
-        seq.AppendCallback(() => { callback(Convert.ToInt32(Math.Round((double) seq.Elapsed()))); });
+        seq.AppendCallback(() => { callback(Convert.ToInt32(Math.Round(seq.Elapsed()))); });
         seq.Play();
         counters.Add(seq);
         seq.SetId(++lastId);

@@ -15,7 +15,7 @@ public class DifficultyButtonHandler : MonoBehaviour
 	public void createDifficultyButton( int difficultyLevel, bool drawSolid, Transform parentObj)
 	{
 		//create instance of button
-		GameObject go = (GameObject)Instantiate(buttonPrefab);
+		GameObject go = Instantiate(buttonPrefab);
 		go.name = ( "difficultyButton_level_"+ difficultyLevel.ToString() );
 		
 		//assign enum value difficulylevel

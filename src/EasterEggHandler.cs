@@ -129,7 +129,7 @@ public class EasterEggHandler : MonoBehaviour {
 			pageIndex = 0;
 		}
 		
-		chosenHotSpotPage = (GameObject)Instantiate(hotSpotLocations[pageIndex]);
+		chosenHotSpotPage = Instantiate(hotSpotLocations[pageIndex]);
 		
 		GameObject container = new GameObject("hotSpotPage_container");
 		container.layer = LayerMask.NameToLayer("UI");
@@ -168,8 +168,8 @@ public class EasterEggHandler : MonoBehaviour {
 		//function finds vector from zero vector uppermost pack to the currently focused pack
 		//needed because centre of pack is zero vector and pivot point and buttonwont line up with centre of page when anchored
 		
-		Vector2 from = (Vector2)centrePack.position; //target
-		Vector2 to = (Vector2)firstPack.position; //startvector 
+		Vector2 from = centrePack.position; //target
+		Vector2 to = firstPack.position; //startvector 
 		
 		Vector2 posOffset = new Vector2(from.x - to.x, from.y - to.y);
 		return posOffset;

@@ -40,7 +40,7 @@ public class MenuLayout : MonoBehaviour {
 				newPanel.transform.SetSiblingIndex(pageCount);
 				pageCount++;
 			}
-			GameObject test = Instantiate(buttonPrefab) as GameObject;
+			GameObject test = Instantiate(buttonPrefab);
 			ButtonContents button = test.GetComponent<ButtonContents>();
 			test.name = _pack.title;
 			button.buyNameLabel.text = _pack.title;

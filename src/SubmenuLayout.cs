@@ -56,11 +56,11 @@ public class SubmenuLayout : MonoBehaviour {
 		
 		float totalTileSpacingH = (numRowsPerPanel - 1) * spacing.y;
 		float totalTileSizeH = scrollContent.rect.height - totalTileSpacingH - padding.vertical; 
-		int tileSizeH = (int)(totalTileSizeH / (float)numRowsPerPanel);
+		int tileSizeH = (int)(totalTileSizeH / numRowsPerPanel);
 		
 		float totalTileSpacingW = (numColumnsPerPanel - 1) * spacing.x;
 		float totalTileSizeW = newWidth - totalTileSpacingW - padding.horizontal; 
-		int tileSizeW = (int)(totalTileSizeW / (float)numColumnsPerPanel);
+		int tileSizeW = (int)(totalTileSizeW / numColumnsPerPanel);
 		
 		tileSize = Mathf.Min(tileSizeW, tileSizeH); 
 		
@@ -99,12 +99,12 @@ public class SubmenuLayout : MonoBehaviour {
 	 void addPanel (int panelNum, int startLevel)
 	{
 		// add singles tile per iteration
-		GameObject newPanel = Instantiate(contentPanelPrefab) as GameObject;
+		GameObject newPanel = Instantiate(contentPanelPrefab);
 		newPanel.name = ("Panel " + panelNum);
 		for (int i = startLevel; i < startLevel + numLevelsPerPanel && i < GM.instance.currentPack.numLevels; i++) {
 			
 			bool completed = GM.instance.currentPack.isLevelCompleted(i);
-			GameObject buttonGO = Instantiate(buttonPrefab) as GameObject;
+			GameObject buttonGO = Instantiate(buttonPrefab);
 			
 			SubmenuTileContents tileContents = buttonGO.GetComponentInChildren<SubmenuTileContents>();
 			if (tileContents != null && tileContents.textLabel != null) {
