@@ -33,8 +33,8 @@ public class AchievementHandler : MonoBehaviour
 	private float timeToAnimateToCentre = 0.5f; // altered for total time before mask appears
 	private float timeToAnimateBackToShield = 0.3f; // altered for total time before mask disappears
 	private float notificationHangTime = 3.0f;
-	private GameObject[] shields = new GameObject[6];
-	private AchievementContents[] shieldAc = new AchievementContents[6];
+	private GameObject[] shields = new GameObject[numShields];
+	private AchievementContents[] shieldAc = new AchievementContents[numShields];
 	private const int numShields = 6;
 	private const int numRanks = 8;
 	private bool testing = false;

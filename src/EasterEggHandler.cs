@@ -136,7 +136,7 @@ public class EasterEggHandler : MonoBehaviour {
 		RectTransform re = container.AddComponent<RectTransform>();
 		
 		//check if page is pack page (requires anchoring)
-		if(pageIndex < 5) {
+		if(pageIndex < numPackPages) {
 			container.transform.SetParent(pagesGO[pageIndex].transform.GetChild(0).transform, false); //false tells it to slot in at exactly same world pos
 		}else{
 			container.transform.SetParent(pagesGO[pageIndex].transform, false);
