@@ -38,7 +38,7 @@ public class AchievementHandler : MonoBehaviour
 	private const int numShields = 6;
 	private const int numRanks = 8;
 	private bool testing = false;
-	private bool notifcationReady = true;
+	private bool notificationReady = true;
 
 	private static AchievementHandler achievementPanel;
 
@@ -547,12 +547,12 @@ public class AchievementHandler : MonoBehaviour
 	public void resetNotificationPanelPos() {
 		RectTransform rt = notificationPanel.GetComponent<RectTransform> ();
 		rt.anchoredPosition = new Vector2 (0, -85f);
-		notifcationReady = true;
+		notificationReady = true;
 	}
 
 	// attached to the game functionality
 	public void popUpNotificationPanel(int id, string rankString) {
-		if (!notifcationReady) {
+		if (!notificationReady) {
 			return;
 		}
 		Image imageComponent = notificationIcon.GetComponent<Image> ();
@@ -563,10 +563,10 @@ public class AchievementHandler : MonoBehaviour
 		Sequence seq = DOTween.Sequence();
 		seq.Append (rt.DOAnchorPos(Vector2.zero, 0.5f).SetEase(Ease.OutQuad));
 		seq.Append (rt.DOAnchorPos(new Vector2 (0, -85), 0.5f).SetEase(Ease.InQuad).SetDelay(notificationHangTime).OnComplete(()=>{
-			notifcationReady = true;
+			notificationReady = true;
 		}));
 		seq.Play ();
-		notifcationReady = false;
+		notificationReady = false;
 		flagNewAchievement = true;
 		setGlowingAchievementButtonState ();
 	}

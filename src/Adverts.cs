@@ -27,8 +27,8 @@ public class Adverts : MonoBehaviour {
 	    if (result == ShowResult.Finished || result == ShowResult.Skipped)
 	    {
 	        Countdown.reset("adverts", Countdown.StartTime.now);
-	        var ga = PlayerPrefs.GetInt("Award Basic Adverts", 0);
-	        PlayerPrefs.SetInt("Award Basic Adverts", ga + 1);
+	        var count = PlayerPrefs.GetInt("Award Basic Adverts", 0);
+	        PlayerPrefs.SetInt("Award Basic Adverts", count + 1);
 	    }
 	    else {
 	        GM.error ("Advert: failed to be shown.");
@@ -61,8 +61,8 @@ public class Adverts : MonoBehaviour {
 	    {
 	        GM.print("Advert: 3 hints given");
 	        StoreInventory.GiveItem("Hints", 3);
-	        var ga = PlayerPrefs.GetInt("Award Rewarded Adverts", 0);
-	        PlayerPrefs.SetInt("Award Rewarded Adverts", ga + 1);
+	        var count = PlayerPrefs.GetInt("Award Rewarded Adverts", 0);
+	        PlayerPrefs.SetInt("Award Rewarded Adverts", count + 1);
 	    }
 	    else {
 	        GM.error ("Advert: skipped or failed");

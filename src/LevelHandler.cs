@@ -267,7 +267,7 @@ public class LevelHandler : MonoBehaviour
 		pulseSeq.Play ();
 	}
 
-	public void pulseLinkLinkIcon()
+	public void pulseLinkIcon()
 	{
 		Sequence pulseSeq = DOTween.Sequence ();
 		pulseSeq.Append(linkLineImage.transform.DOScale(new Vector3(1.2f, 1.2f, 1.2f), .1f).SetEase(Ease.OutBack));
@@ -291,7 +291,7 @@ public class LevelHandler : MonoBehaviour
 		if (linkDotShowStatus > linkAndDotState.NEITHER) linkDotShowStatus = linkAndDotState.LINE_AND_DOT;
 		PlayerPrefs.SetInt("link style", (int)linkDotShowStatus);
 		toggleLinkButtonIcon ((int)linkDotShowStatus);
-		pulseLinkLinkIcon();
+		pulseLinkIcon();
 
 		setAllLinks();
 	}

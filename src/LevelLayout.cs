@@ -22,7 +22,7 @@ public class LevelLayout : MonoBehaviour {
 	int currentWidth;
 	int currentHeight;
 	GridLayoutGroup glg;
-	float val = -600;
+	float paddingLeft = -600;
 	
 	void Awake ()
 	{
@@ -148,7 +148,7 @@ public class LevelLayout : MonoBehaviour {
 		
 		hintsTotal.text = StoreInventory.GetItemBalance ("Hints").ToString ();
 		
-		DOTween.To (() => val, x => val = x, border, 0.5f).SetEase(Ease.OutSine).OnUpdate(animate);
+		DOTween.To (() => paddingLeft, x => paddingLeft = x, border, 0.5f).SetEase(Ease.OutSine).OnUpdate(animate);
 		
 	}
 	
@@ -167,14 +167,14 @@ public class LevelLayout : MonoBehaviour {
 	}
 	
 	void animate () {
-		glg.padding.left = (int)val;
+		glg.padding.left = (int)paddingLeft;
 		LayoutRebuilder.MarkLayoutForRebuild(panelParent.transform as RectTransform);
 	}
 	public void reset()
 	{
 		DOTween.KillAll ();
-		val = -600;
-		glg.padding.left = (int)val;
+		paddingLeft = -600;
+		glg.padding.left = (int)paddingLeft;
 		
 		foreach (TileContents t in tileList) {
 			Destroy (t.gameObject);

@@ -40,9 +40,9 @@ public class MenuLayout : MonoBehaviour {
 				newPanel.transform.SetSiblingIndex(pageCount);
 				pageCount++;
 			}
-			GameObject test = Instantiate(buttonPrefab);
-			ButtonContents button = test.GetComponent<ButtonContents>();
-			test.name = _pack.title;
+			GameObject buttonGO = Instantiate(buttonPrefab);
+			ButtonContents button = buttonGO.GetComponent<ButtonContents>();
+			buttonGO.name = _pack.title;
 			button.buyNameLabel.text = _pack.title;
 			button.buyGridLabel.text = _pack.description;
 			button.buyNumLevelsLabel.text = _pack.numLevels.ToString();
@@ -71,7 +71,7 @@ public class MenuLayout : MonoBehaviour {
 				button.buyButtonGO.SetActive (!isAvailable);
 				button.playButtonGO.SetActive(isAvailable);
 				DifficultyButtonHandler diff = GetComponent<DifficultyButtonHandler>();
-				diff.createDifficultyButton (_pack.averageDifficulty, isAvailable, test.transform);
+				diff.createDifficultyButton (_pack.averageDifficulty, isAvailable, buttonGO.transform);
 			}
 			button.completedIcon.SetActive (_pack.isPackComplete());
 			int id = _pack.id;
@@ -82,7 +82,7 @@ public class MenuLayout : MonoBehaviour {
 			if (handler != null)
 				playButton.onClick.AddListener(() => handler.startLevel(id));
 			// add the new button to the current page panel
-			test.transform.SetParent( newPanel.transform, false);
+			buttonGO.transform.SetParent( newPanel.transform, false);
 			count++;
 		}
 		updateKeysImage();
@@ -140,10 +140,10 @@ public class MenuLayout : MonoBehaviour {
 
 	public void updateKeysImage ()
 	{
-		int totPacks = StoreInventory.GetItemBalance ("Pack Keys");
-		packKeysTotal.text = totPacks.ToString();
-		keysNone.SetActive (totPacks == 0);
-		keysPulse.SetActive (totPacks > 0);
+		int numKeys = StoreInventory.GetItemBalance ("Pack Keys");
+		packKeysTotal.text = numKeys.ToString();
+		keysNone.SetActive (numKeys == 0);
+		keysPulse.SetActive (numKeys > 0);
 	}
 	
 	public void updateMenu ()
