@@ -4,11 +4,11 @@ using UnityEngine.UI;
 using Soomla.Store;
 using Xunit;
 
-// Jobs 17-24 of ../shared/JOBS.md: a level (scene "levels", loaded over "main")
+// A level (scene "levels", loaded over "main")
 public class LevelJobs : Game {
 
 	[Fact]
-	public void Job17_OpenLevelShowsGridAndRestoresProgress () {
+	public void OpenLevelShowsGridAndRestoresProgress () {
 		openLevel("Reef Knot", 0);
 		Assert.Equal(9, find("Level/Canvas Panel/Grid").transform.childCount);
 		Assert.Equal("1", tile(5).textLabel.text);
@@ -36,7 +36,7 @@ public class LevelJobs : Game {
 	}
 
 	[Fact]
-	public void Job18_PlayNumbersLinksAndReset () {
+	public void PlayNumbersLinksAndReset () {
 		openLevel("Reef Knot", 7);
 		enter(tileOf(12), 12);
 		Assert.Equal("12", tile(tileOf(12)).textLabel.text);
@@ -75,7 +75,7 @@ public class LevelJobs : Game {
 	}
 
 	[Fact]
-	public void Job19_CompleteLevelThenNext () {
+	public void CompleteLevelThenNext () {
 		openLevel("Reef Knot", 0);
 		solve();
 		Assert.True(pack.isLevelCompleted(0));
@@ -97,7 +97,7 @@ public class LevelJobs : Game {
 	}
 
 	[Fact]
-	public void Job20_HintFillsSelectedTile () {
+	public void HintFillsSelectedTile () {
 		openLevel("Reef Knot", 0);
 		tap("Hint");
 		Assert.StartsWith("<b>Hints Explained!", dialog);
@@ -121,7 +121,7 @@ public class LevelJobs : Game {
 	}
 
 	[Fact]
-	public void Job21_CheatCodes () {
+	public void CheatCodes () {
 		openLevel("Reef Knot", 0);
 		cheat(3);
 		Assert.Equal(510, balance("Hints"));
@@ -141,7 +141,7 @@ public class LevelJobs : Game {
 	}
 
 	[Fact]
-	public void Job22_HidatoBooks () {
+	public void HidatoBooks () {
 		openLevel("Reef Knot", 0);
 		solve();
 		tap("Level/Canvas Panel/Hidato");
@@ -151,7 +151,7 @@ public class LevelJobs : Game {
 	}
 
 	[Fact]
-	public void Job23_BackFromLevelReopensItsPack () {
+	public void BackFromLevelReopensItsPack () {
 		openLevel("Reef Knot", 12);
 		tap("Level/Canvas Panel/Back");
 		Assert.False(find("Level/Canvas Panel"));
@@ -160,7 +160,7 @@ public class LevelJobs : Game {
 	}
 
 	[Fact]
-	public void Job24_DragFindsTileUnderPointer () {
+	public void DragFindsTileUnderPointer () {
 		// its tile 0 lies outside the puzzle and has no button
 		openLevel("Reef Knot", 8);
 		Vector2 centre = tile(4).transform.position;

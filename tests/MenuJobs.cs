@@ -7,11 +7,11 @@ using UnityEngine.Advertisements;
 using Soomla.Store;
 using Xunit;
 
-// Jobs 1-16 of ../shared/JOBS.md: the main menu (scene "main")
+// The main menu (scene "main")
 public class MenuJobs : Game {
 
 	[Fact]
-	public void Job01_StartShowsEveryPackOnPages () {
+	public void StartShowsEveryPackOnPages () {
 		Assert.Equal(19, GM.instance.packs.Count);
 		Assert.Equal(5 + 4, find("Scroller/Content").transform.childCount);
 		Assert.Equal("0 / 13", text("Reef Knot/Play/Done"));
@@ -26,7 +26,7 @@ public class MenuJobs : Game {
 	}
 
 	[Fact]
-	public void Job02_FirstStartShowsWhatsNewOnceWithGifts () {
+	public void FirstStartShowsWhatsNewOnceWithGifts () {
 		Scenes.start();
 		Assert.StartsWith("<b>What's New", dialog);
 		Assert.Equal(10, balance("Hints"));
@@ -39,7 +39,7 @@ public class MenuJobs : Game {
 	}
 
 	[Fact]
-	public void Job03_OpenPackShowsItsLevelList () {
+	public void OpenPackShowsItsLevelList () {
 		GM.instance.packs[0].setLevelCompleted(0, true);
 		tap("Reef Knot/Play");
 		Assert.False(find("Main Menu"));
@@ -52,7 +52,7 @@ public class MenuJobs : Game {
 	}
 
 	[Fact]
-	public void Job04_UnlockPackWithKey () {
+	public void UnlockPackWithKey () {
 		tap("Figure Eight/Buy");
 		Assert.EndsWith("Spend a key to unlock this pack?", dialog);
 		tap("OK");
@@ -68,7 +68,7 @@ public class MenuJobs : Game {
 	}
 
 	[Fact]
-	public void Job05_BackFromLevelListAndEscape () {
+	public void BackFromLevelListAndEscape () {
 		tap("Reef Knot/Play");
 		tap("Sub Menu/Back");
 		Assert.True(find("Main Menu"));
@@ -82,7 +82,7 @@ public class MenuJobs : Game {
 	}
 
 	[Fact]
-	public void Job06_CompletedPackEarnsKey () {
+	public void CompletedPackEarnsKey () {
 		completeAllLevels(1);
 		reloadMain();
 		Assert.EndsWith("You've gained a key for solving every level!", dialog);
@@ -92,7 +92,7 @@ public class MenuJobs : Game {
 	}
 
 	[Fact]
-	public void Job07_InfoPopupsAndHintsForAdvert () {
+	public void InfoPopupsAndHintsForAdvert () {
 		tap("Keys Info");
 		Assert.StartsWith("<b><size=36>Keys", dialog);
 		tap("OK");
@@ -110,7 +110,7 @@ public class MenuJobs : Game {
 	}
 
 	[Fact]
-	public void Job08_MenuPagesScroll () {
+	public void MenuPagesScroll () {
 		tap("Store Page", 4);
 		Assert.Contains("Menu/Main Menu/Scroller/Content at x -5120.0\n", Commands.show(""));
 		tap("Packs Page", 4);
@@ -130,7 +130,7 @@ public class MenuJobs : Game {
 	}
 
 	[Fact]
-	public void Job09_DailyEasterEgg () {
+	public void DailyEasterEgg () {
 		GameObject egg = find("Easter Egg(Clone)");
 		Assert.Equal("Reef Knot", egg.transform.parent.parent.parent.parent.name);
 		tap("Easter Egg(Clone)");
@@ -145,7 +145,7 @@ public class MenuJobs : Game {
 	}
 
 	[Fact]
-	public void Job10_AchievementsPanel () {
+	public void AchievementsPanel () {
 		tap("Easter Egg(Clone)");
 		tap("OK");
 		Assert.Equal("AMATEUR SEEKER", text("Notification/Rank"));
@@ -170,7 +170,7 @@ public class MenuJobs : Game {
 	}
 
 	[Fact]
-	public void Job11_GameServicesLoginSendsAchievements () {
+	public void GameServicesLoginSendsAchievements () {
 		tap("Easter Egg(Clone)");
 		tap("OK");
 		Assert.Empty(NPBinding.GameServices.reported);
@@ -185,7 +185,7 @@ public class MenuJobs : Game {
 	}
 
 	[Fact]
-	public void Job12_CloudSaveFromAnotherDevice () {
+	public void CloudSaveFromAnotherDevice () {
 		command("cloud com.obvavex.numberknot.pack5 unlocked");
 		Assert.True(find("Sheet Bend/Play"));
 		Assert.Equal(1, balance("com.obvavex.numberknot.pack5"));
@@ -197,7 +197,7 @@ public class MenuJobs : Game {
 	}
 
 	[Fact]
-	public void Job13_StorePage () {
+	public void StorePageBuysRestoresAndLinks () {
 		Assert.Equal("$1.99", text("No Adverts Price"));
 		Assert.Equal("$0.99", text("Hints Pack Price"));
 		tap("No Adverts");
@@ -226,7 +226,7 @@ public class MenuJobs : Game {
 	}
 
 	[Fact]
-	public void Job14_ParentalGate () {
+	public void ParentalGateAnswersAndThreeWrongTries () {
 		tap("Parents");
 		Assert.True(find("Gate Panel"));
 		tap("Answer " + rightAnswer());
@@ -251,7 +251,7 @@ public class MenuJobs : Game {
 	}
 
 	[Fact]
-	public void Job15_InterstitialAdvertOnNextLevel () {
+	public void InterstitialAdvertOnNextLevel () {
 		openLevel("Reef Knot", 0);
 		solve();
 		PlayerPrefs.SetString("adverts", DateTime.Now.AddMinutes(-10).ToString());
@@ -268,7 +268,7 @@ public class MenuJobs : Game {
 	}
 
 	[Fact]
-	public void Job16_FpsDisplay () {
+	public void FpsDisplay () {
 		Assert.Contains(Host.labels, l => l.EndsWith(" fps)"));
 	}
 }
