@@ -390,9 +390,7 @@ public class LevelHandler : MonoBehaviour
 			//      0 1 2 3
 			//      4 5 6 7 etc
 
-			string str;
-			str = GM.instance.currentPack.solution[GM.instance.currentLevel][i];
-			Int32.TryParse(str, out myValue);
+			Int32.TryParse(GM.instance.currentPack.solution[GM.instance.currentLevel][i], out myValue);
 
 			tiles[myValue].textLabel.text = (i + 1).ToString();
 			// save any changes made to the progress array in GM

@@ -153,7 +153,6 @@ public class LevelLayout : MonoBehaviour {
 	}
 	
 	int fontSizeFromTileSize(bool isKeypad, float tileSize) {
-		int fSize;
 		float ratio;
 		
 		if(isKeypad || GM.instance.currentPack.getMaxValue(GM.instance.currentLevel) < 100) {
@@ -162,8 +161,7 @@ public class LevelLayout : MonoBehaviour {
 			ratio = 0.5f;
 		}
 		
-		fSize = (int)(tileSize * ratio);
-		return fSize;
+		return (int)(tileSize * ratio);
 	}
 	
 	void animate () {
