@@ -110,8 +110,8 @@ public class MenuLayout : MonoBehaviour {
 		float newScrollPos = (pageNum > 0) ? width * pageNum : 0;
 		if (scroll) {
 			float scrollPos  = - pagedScroll.content.anchoredPosition.x;
-			float newPos = 0.75f * Mathf.Abs(newScrollPos - scrollPos) / width;
-			DOTween.To(()=> scrollPos, x=> scrollPos = x, newScrollPos, newPos).SetEase(Ease.OutSine).OnUpdate(()=> {
+			float scrollTime = 0.75f * Mathf.Abs(newScrollPos - scrollPos) / width;
+			DOTween.To(()=> scrollPos, x=> scrollPos = x, newScrollPos, scrollTime).SetEase(Ease.OutSine).OnUpdate(()=> {
 				pagedScroll.scrollTo(scrollPos, fullWidth);
 			});
 		}
